@@ -1,0 +1,7 @@
+namespace MidaNo
+{
+    public static class AldaNexStore
+    {
+        public const string Name = "AldaNex";
+    }
+}

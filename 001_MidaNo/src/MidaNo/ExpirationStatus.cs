@@ -1,0 +1,12 @@
+namespace MidaNo
+{
+    public enum ExpirationStatus
+    {
+        Expired,
+        Today,
+        Tomorrow,
+        Soon,
+        VerySoon,
+        Normal
+    }
+}

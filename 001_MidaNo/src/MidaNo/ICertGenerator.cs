@@ -1,0 +1,7 @@
+namespace MidaNo
+{
+    public interface ICertGenerator
+    {
+        CertPackage Generate();
+    }
+}

@@ -1,0 +1,7 @@
+namespace MidaNo
+{
+    public interface ICertParser
+    {
+        CertResponse Parse(string data);
+    }
+}

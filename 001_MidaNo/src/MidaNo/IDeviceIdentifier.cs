@@ -1,0 +1,7 @@
+namespace MidaNo
+{
+    public interface IDeviceIdentifier
+    {
+        string GenerateUniqueId();
+    }
+}

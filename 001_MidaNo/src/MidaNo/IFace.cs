@@ -1,0 +1,11 @@
+namespace MidaNo
+{
+    public interface IFace
+    {
+        void Start();
+
+        void Stop();
+
+        void Update();
+    }
+}

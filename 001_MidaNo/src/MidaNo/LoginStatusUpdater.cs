@@ -1,0 +1,4 @@
+namespace MidaNo
+{
+    public delegate void LoginStatusUpdater(LoginStatusMessage loginStatusMessage);
+}

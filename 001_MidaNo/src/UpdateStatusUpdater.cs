@@ -1,0 +1,1 @@
+public delegate void UpdateStatusUpdater(MidaNo.Device.Package.AvailableUpdatePackageResponse updatedPackageInformation);
