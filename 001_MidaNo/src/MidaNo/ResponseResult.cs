@@ -139,3 +139,19 @@ namespace MidaNo
     }
 
 }
+
+namespace MidaNo
+{
+    public class ResponseResult
+    {
+        public ResponseStatus Status { get; set; }
+    }
+
+    public class ResponseStatus
+    {
+        public string Type { get; set; }
+        public int Code { get; set; }
+        public string Message { get; set; }
+        public bool Error { get; set; }
+    }
+}

@@ -1,6 +1,5 @@
 namespace MidaNo.Device.Package
 {
-    using pGina.Shared.Logging;
     using System;
     using System.IO;
     using System.Security.Cryptography;

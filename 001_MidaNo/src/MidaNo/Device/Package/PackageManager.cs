@@ -9,7 +9,6 @@ namespace MidaNo.Device.Package
     using System.Security.Cryptography.X509Certificates;
     using MidaNo.Services;
     using MidaNo.Settings;
-    using pGina.Shared.Logging;
 
     public class PackageManager : IPackageManager
     {
