@@ -130,6 +130,26 @@ namespace Security.Tests.MidaNo
             Assert.Throws<WebException>(() => new LoginServiceRequest().PasswordExpiryStatus(bearer));
         }
 
+        /// <summary>
+        /// Checks for an update as the tray program does, and returns the package offered to the
+        /// status updaters, if any.
+        /// </summary>
+        private AvailableUpdatePackageResponse CheckForUpdate(PackageManager packageManager)
+        {
+            AvailableUpdatePackageResponse offered = null;
+            UpdateStatusUpdater updater = package => offered = package;
+            packageManager.AddStatusUpdater(updater);
+            try
+            {
+                packageManager.GetUpdatedPackageInformation();
+            }
+            finally
+            {
+                packageManager.RemoveStatusUpdater(updater);
+            }
+            return offered;
+        }
+
         private PackageManager Packages(UpdateSettingsMock settings, IInstallerManager installerManager)
         {
             return new PackageManager(_hostDomain, new UpdateNotificationService(_hostDomain, new HttpClient()), _device, settings, installerManager);
@@ -142,17 +162,8 @@ namespace Security.Tests.MidaNo
             var settings = new UpdateSettingsMock { DownloadedUpdateFileName = "", DownloadedUpdateHash = "" };
             var installers = new InstallerManagerMock { VerificationResult = InstallerVerification.Valid };
             var packageManager = Packages(settings, installers);
-            AvailableUpdatePackageResponse offered = null;
-            UpdateStatusUpdater updater = package => offered = package;
-            packageManager.AddStatusUpdater(updater);
-            try
-            {
-                packageManager.GetUpdatedPackageInformation();
-            }
-            finally
-            {
-                packageManager.RemoveStatusUpdater(updater);
-            }
+
+            var offered = CheckForUpdate(packageManager);
 
             Assert.Equal("3.2.2.0", offered.Version);
             Assert.Equal(offered.Version, settings.DownloadedUpdateVersion);
@@ -167,19 +178,8 @@ namespace Security.Tests.MidaNo
         {
             var settings = new UpdateSettingsMock();
             var packageManager = Packages(settings, new InstallerManager());
-            var offered = false;
-            UpdateStatusUpdater updater = package => offered = true;
-            packageManager.AddStatusUpdater(updater);
-            try
-            {
-                packageManager.GetUpdatedPackageInformation();
-            }
-            finally
-            {
-                packageManager.RemoveStatusUpdater(updater);
-            }
 
-            Assert.False(offered);
+            Assert.Null(CheckForUpdate(packageManager));
             Assert.Null(settings.DownloadedUpdateFileName);
             Assert.False(packageManager.UpdateAvailable);
         }
