@@ -37,7 +37,10 @@ namespace MidaNo
             get { return AldaNexUrl.Host(Domain, Subdomain); }
         }
 
-        private static string Read(string name, string absent)
+        /// <summary>
+        /// A value of HKLM\SOFTWARE\AldaNex, or absent where it is missing or empty.
+        /// </summary>
+        internal static string Read(string name, string absent)
         {
             using (var key = Registry.LocalMachine.OpenSubKey(KeyPath))
             {
@@ -69,7 +72,7 @@ namespace MidaNo
 
         private string Url(string path)
         {
-            return string.Format("{0}://{1}/{2}", Properties.API.Scheme, _hostDomain.Host, path);
+            return ServiceRequestBase.CreateEndpointUriString(_hostDomain.Host, path);
         }
     }
 }

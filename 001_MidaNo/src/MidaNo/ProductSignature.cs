@@ -6,11 +6,7 @@ namespace MidaNo
     {
         public string ProductFlavor
         {
-            get
-            {
-                var flavor = Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\AldaNex", "ProductFlavor", null) as string;
-                return string.IsNullOrEmpty(flavor) ? "full" : flavor;
-            }
+            get { return HostDomain.Read("ProductFlavor", "full"); }
         }
 
         public string AssemblyVersion

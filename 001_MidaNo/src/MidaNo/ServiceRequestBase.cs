@@ -10,7 +10,7 @@ namespace MidaNo
 
         public abstract string MakeRequest(string url, string apiPoint, string header, string data, RequestMethod method);
 
-        protected string CreateEndpointUriString(string url, string apiPoint)
+        public static string CreateEndpointUriString(string url, string apiPoint)
         {
             return string.Format("{0}://{1}/{2}", Properties.API.Scheme, url, apiPoint);
         }

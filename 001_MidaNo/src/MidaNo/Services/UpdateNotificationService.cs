@@ -18,7 +18,7 @@ namespace MidaNo.Services
 
         public AvailableUpdatePackageResponse GetUpdatedPackage(InstalledPackage installedPackage)
         {
-            var url = string.Format("{0}://{1}/{2}", Properties.API.Scheme, _hostDomain.Dsl, Properties.API.UpdateAvailable_v4);
+            var url = ServiceRequestBase.CreateEndpointUriString(_hostDomain.Dsl, Properties.API.UpdateAvailable_v4);
             var content = new StringContent(JsonConvert.SerializeObject(installedPackage), Encoding.UTF8, "application/json");
             var result = _httpClient.PostAsync(url, content).ToResponseResult<AvailableUpdatePackageResponse>();
             Logger.Debug(result.ToString());
