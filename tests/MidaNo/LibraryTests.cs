@@ -96,6 +96,9 @@ namespace Security.Tests.MidaNo
             Assert.Equal(-1, (int)result["Status"]["Code"]);
             Assert.True((bool)result["Status"]["Error"]);
 
+            var closed = JObject.Parse(WebRequestError.ToResult(new WebException("closed", WebExceptionStatus.ConnectionClosed)));
+            Assert.Equal(-1, (int)closed["Status"]["Code"]);
+
             var timeout = JObject.Parse(WebRequestError.ToResult(new WebException("slow", WebExceptionStatus.Timeout)));
             Assert.Equal(-2, (int)timeout["Status"]["Code"]);
             Assert.Equal("Timeout", (string)timeout["Status"]["Type"]);

@@ -174,6 +174,21 @@ namespace Security.Tests.MidaNo
         }
 
         [Fact]
+        public void UpdateToAVersionNotAboveTheInstalledOneDoesNothing()
+        {
+            // The mock offers MidaNo's own version.
+            var service = new UpdateNotificationsServiceMock { InstallerBytes = Encoding.UTF8.GetBytes("installer") };
+            var settings = new UpdateSettingsMock { DownloadedUpdateFileName = "", DownloadedUpdateHash = "" };
+            var installers = new InstallerManagerMock { VerificationResult = InstallerVerification.Valid };
+
+            new PackageManager(_hostDomain, service, _device, settings, installers).Update();
+
+            Assert.Empty(installers.Files);
+            Assert.Null(settings.DownloadedUpdateVersion);
+            Assert.Equal("", settings.DownloadedUpdateFileName);
+        }
+
+        [Fact]
         public void UnsignedInstallerIsRefused()
         {
             var settings = new UpdateSettingsMock();

@@ -20,7 +20,7 @@ namespace MidaNo
                 // Falls through to the shared -1 assignment below.
                 case "ConnectFailure":
                     
-                case "ConnectionClose":
+                case "ConnectionClosed":
 
                 case "NameResolutionFailure":
                     headerCode = -1;

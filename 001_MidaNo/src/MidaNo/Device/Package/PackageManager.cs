@@ -234,10 +234,11 @@ namespace MidaNo.Device.Package
                     && Version.TryParse(updatePackage?.Version, out var updateVersion))
             {
                 var currentVersion = Assembly.GetExecutingAssembly().GetName().Version;
-                if (currentVersion >= updateVersion && currentVersion >= updateVersion)
+                if (currentVersion >= updateVersion)
                 {
                     Logger.Warning("Update failed. The update version must be greater than the installed version. " +
                             $"Installed version: {currentVersion}; update version: {updateVersion}.");
+                    return;
                 }
 
                 // Check if the update has been downloaded and verify the installer
