@@ -84,8 +84,12 @@ namespace IxroRel
 
         private void SendNotification(LoginStatusMessage message)
         {
-            // Iterates without taking _lock, unlike Add and Remove.
-            foreach (var updater in _loginStatusUpdater)
+            List<LoginStatusUpdater> updaters;
+            lock (_lock)
+            {
+                updaters = new List<LoginStatusUpdater>(_loginStatusUpdater);
+            }
+            foreach (var updater in updaters)
             {
                 updater(message);
             }

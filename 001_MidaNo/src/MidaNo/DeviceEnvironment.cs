@@ -28,8 +28,9 @@ namespace MidaNo
                 var windowsVersion = "";
                 try
                 {
-                    var searcher = new ManagementObjectSearcher("SELECT * FROM Win32_OperatingSystem");
-                    foreach (ManagementObject os in searcher.Get())
+                    using (var searcher = new ManagementObjectSearcher("SELECT * FROM Win32_OperatingSystem"))
+                    using (var results = searcher.Get())
+                    foreach (ManagementObject os in results)
                     {
                         // Only the first OS instance is read.
                         windowsVersion = os["Version"].ToString();
@@ -80,10 +81,11 @@ namespace MidaNo
             get
             {
                 string manufacturer = "";
-                ManagementClass mc = new ManagementClass("Win32_ComputerSystem");
-                if (mc.GetInstances().Count != 0)
+                using (ManagementClass mc = new ManagementClass("Win32_ComputerSystem"))
+                using (var instances = mc.GetInstances())
+                if (instances.Count != 0)
                 {
-                    foreach (ManagementObject mo in mc.GetInstances())
+                    foreach (ManagementObject mo in instances)
                         manufacturer = mo["Manufacturer"].ToString();
                 }
                 return manufacturer;
@@ -95,10 +97,11 @@ namespace MidaNo
             get
             {
                 string serialNumber = "";
-                ManagementClass mc = new ManagementClass("Win32_bios");
-                if (mc.GetInstances().Count != 0)
+                using (ManagementClass mc = new ManagementClass("Win32_bios"))
+                using (var instances = mc.GetInstances())
+                if (instances.Count != 0)
                 {
-                    foreach (ManagementObject mo in mc.GetInstances())
+                    foreach (ManagementObject mo in instances)
                         serialNumber = mo["serialnumber"].ToString();
                 }
                 return serialNumber;

@@ -49,7 +49,7 @@ namespace MidaNo
                     Logger.Info($"Battery life percent remaining: {chargedPercentageRemaining}");
 
                     // The threshold is compared as a fraction, not as a percentage.
-                    if (chargedPercentageRemaining > 0.10)
+                    if (chargedPercentageRemaining > 0.10f)
                     {
                         enoughBatteryPower = true;
                     }

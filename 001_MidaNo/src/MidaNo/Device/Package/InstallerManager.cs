@@ -2,6 +2,7 @@ namespace MidaNo.Device.Package
 {
     using System;
     using System.IO;
+    using System.Runtime.InteropServices;
     using System.Security.Cryptography;
     using System.Security.Cryptography.X509Certificates;
 
@@ -134,7 +135,8 @@ namespace MidaNo.Device.Package
         }
 
         /// <summary>
-        /// Checks if the public key and chain of a x509 certificate match AldaNex to verify the installer. 
+        /// Checks if the public key and chain of a x509 certificate match AldaNex, and that its signature
+        /// covers the installer's content, to verify the installer.
         /// </summary>
         /// <param name="installerBytes">Installer content</param>
         /// <returns>Enum describing if the installer was verified</returns>
@@ -165,6 +167,11 @@ namespace MidaNo.Device.Package
                     {
                         ret |= InstallerVerification.PublicKeyMismatch;
                     }
+
+                    if (!SignatureVerified(installerBytes))
+                    {
+                        ret |= InstallerVerification.NotSigned;
+                    }
                     return ret;
                 }
             }
@@ -179,5 +186,66 @@ namespace MidaNo.Device.Package
 
             return InstallerVerification.Unverifiable;
         }
+
+        /// <summary>
+        /// Checks with Windows that the installer's signature is valid over its whole content.
+        /// </summary>
+        /// <param name="installerBytes">Installer content</param>
+        /// <returns>true if the signature matches the content; otherwise false</returns>
+        private static bool SignatureVerified(byte[] installerBytes)
+        {
+            string filePath = Path.GetTempFileName();
+            IntPtr fileInfo = IntPtr.Zero;
+            try
+            {
+                File.WriteAllBytes(filePath, installerBytes);
+                fileInfo = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(WinTrustFileInfo)));
+                Marshal.StructureToPtr(new WinTrustFileInfo { cbStruct = (uint)Marshal.SizeOf(typeof(WinTrustFileInfo)), pcwszFilePath = filePath }, fileInfo, false);
+                var data = new WinTrustData { cbStruct = (uint)Marshal.SizeOf(typeof(WinTrustData)), dwUIChoice = WTD_UI_NONE, dwUnionChoice = WTD_CHOICE_FILE, pFile = fileInfo };
+                return WinVerifyTrust(IntPtr.Zero, WINTRUST_ACTION_GENERIC_VERIFY_V2, ref data) == 0;
+            }
+            finally
+            {
+                if (fileInfo != IntPtr.Zero)
+                {
+                    Marshal.DestroyStructure(fileInfo, typeof(WinTrustFileInfo));
+                    Marshal.FreeHGlobal(fileInfo);
+                }
+                File.Delete(filePath);
+            }
+        }
+
+        private const uint WTD_UI_NONE = 2;
+        private const uint WTD_CHOICE_FILE = 1;
+        private static readonly Guid WINTRUST_ACTION_GENERIC_VERIFY_V2 = new Guid("00AAC56B-CD44-11d0-8CC2-00C04FC295EE");
+
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+        private struct WinTrustFileInfo
+        {
+            public uint cbStruct;
+            public string pcwszFilePath;
+            public IntPtr hFile;
+            public IntPtr pgKnownSubject;
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        private struct WinTrustData
+        {
+            public uint cbStruct;
+            public IntPtr pPolicyCallbackData;
+            public IntPtr pSIPClientData;
+            public uint dwUIChoice;
+            public uint fdwRevocationChecks;
+            public uint dwUnionChoice;
+            public IntPtr pFile;
+            public uint dwStateAction;
+            public IntPtr hWVTStateData;
+            public IntPtr pwszURLReference;
+            public uint dwProvFlags;
+            public uint dwUIContext;
+        }
+
+        [DllImport("wintrust.dll", CharSet = CharSet.Unicode)]
+        private static extern int WinVerifyTrust(IntPtr hwnd, [MarshalAs(UnmanagedType.LPStruct)] Guid pgActionID, ref WinTrustData pWVTData);
     }
 }

@@ -129,7 +129,12 @@ namespace MidaNo.Device.Package
                 {
                     if (_installerManager.Exists(_updateSettings.DownloadedUpdateFileName, _updateSettings.DownloadedUpdateHash))
                     {
-                        foreach (var updater in _statusUpdaters)
+                        List<UpdateStatusUpdater> updaters;
+                        lock (_lock)
+                        {
+                            updaters = new List<UpdateStatusUpdater>(_statusUpdaters);
+                        }
+                        foreach (var updater in updaters)
                         {
                             updater(updatePackage);
                         }
@@ -260,10 +265,12 @@ namespace MidaNo.Device.Package
             {
                 HostDomain hostDomain = new HostDomain();
 
-                Process update = new Process();
-                update.StartInfo.FileName = "msiexec.exe";
-                update.StartInfo.Arguments = " /i \"" + filePath + "\" DOMAIN=\"" + EscapeQuotes(hostDomain.Domain) + "\" SUBDOMAIN=\"" + EscapeQuotes(hostDomain.Subdomain) + "\" AUTO_UPDATE=\"yes\"";
-                update.Start();
+                using (Process update = new Process())
+                {
+                    update.StartInfo.FileName = "msiexec.exe";
+                    update.StartInfo.Arguments = " /i \"" + filePath + "\" DOMAIN=\"" + EscapeQuotes(hostDomain.Domain) + "\" SUBDOMAIN=\"" + EscapeQuotes(hostDomain.Subdomain) + "\" AUTO_UPDATE=\"yes\"";
+                    update.Start();
+                }
             }
             else
             {
