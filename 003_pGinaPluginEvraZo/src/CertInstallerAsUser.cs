@@ -109,9 +109,9 @@ namespace pGina.Plugin.EvraZo
                     LogonProvider.LOGON32_PROVIDER_DEFAULT,
                     out safeTokenHandle))
                 {
-                    // A failed logon only writes a debug entry and returns, so neither the
+                    // A failed logon writes an error entry and returns, so neither the
                     // certificate nor the token is stored.
-                    Logger.DebugFormat("Exception impersonating user, error code: [{0}]",
+                    Logger.ErrorFormat("Exception impersonating user, error code: [{0}]",
                         Marshal.GetLastWin32Error());
                     return;
                 }

@@ -48,7 +48,7 @@ namespace pGina.Plugin.EvraZo
                 {
                     // CreateSubKey opens the key if it already exists, so repeated calls reuse the
                     // same key and overwrite the value.
-                    key.CreateSubKey(@"AldaNex");
+                    key.CreateSubKey(@"AldaNex")?.Dispose();
 
                     using (RegistryKey naldanexkey = key.OpenSubKey(@"AldaNex", RegistryKeyPermissionCheck.ReadWriteSubTree))
                     {

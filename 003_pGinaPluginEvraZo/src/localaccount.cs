@@ -20,7 +20,7 @@ namespace pGina.Plugin.EvraZo
         public static bool IsInGroup(UserPrincipal user, String groupname)
         {
             // just look through the groups until u find the first match easiest
-            PrincipalSearchResult<Principal> groups = user.GetGroups();
+            using (PrincipalSearchResult<Principal> groups = user.GetGroups())
             foreach (Principal principal in groups)
             {
                 if (principal.Name.Equals(groupname, StringComparison.InvariantCultureIgnoreCase))
@@ -117,22 +117,24 @@ namespace pGina.Plugin.EvraZo
             String localGroup = strUsers.Contains("\\") ? strUsers.Substring(strUsers.IndexOf("\\") + 1) : strUsers;
 
             String localAdministratorsPath = "WinNT://" + Environment.MachineName + "/" + localGroup + ",group";
-            DirectoryEntry localHandcuffs = new DirectoryEntry(localAdministratorsPath);
-            if (localHandcuffs == null) {
-                Logger.Error("Unable to locate local users group here: " + localAdministratorsPath);
-                throw new ArgumentException("Unable to locate local users group: " + localAdministratorsPath);
-            }
+            using (DirectoryEntry localHandcuffs = new DirectoryEntry(localAdministratorsPath))
+            {
+                if (localHandcuffs == null) {
+                    Logger.Error("Unable to locate local users group here: " + localAdministratorsPath);
+                    throw new ArgumentException("Unable to locate local users group: " + localAdministratorsPath);
+                }
 
-            String userPath = (user.GetUnderlyingObject() as DirectoryEntry).Path;
-            if (String.IsNullOrWhiteSpace(userPath)) {
-                Logger.Error("Unable to get users full path ");
-                throw new ArgumentException("Unable to get users full path");
-            }
+                String userPath = (user.GetUnderlyingObject() as DirectoryEntry).Path;
+                if (String.IsNullOrWhiteSpace(userPath)) {
+                    Logger.Error("Unable to get users full path ");
+                    throw new ArgumentException("Unable to get users full path");
+                }
 
-            // Adding through the WinNT provider's Add method takes the user's ADsPath. Adding a
-            // user who is already a member throws a COM exception here.
-            localHandcuffs.Invoke("Add", new object[] { userPath });
-            localHandcuffs.CommitChanges();
+                // Adding through the WinNT provider's Add method takes the user's ADsPath. Adding a
+                // user who is already a member throws a COM exception here.
+                localHandcuffs.Invoke("Add", new object[] { userPath });
+                localHandcuffs.CommitChanges();
+            }
         }
 
         /// <summary>
@@ -142,20 +144,22 @@ namespace pGina.Plugin.EvraZo
         public static void addUserToLocalUsersGroup(UserPrincipal user, String groupname)
         {
             String localAdministratorsPath = "WinNT://" + Environment.MachineName + "/" + groupname + ",group";
-            DirectoryEntry localHandcuffs = new DirectoryEntry(localAdministratorsPath);
-            if (localHandcuffs == null) {
-                Logger.Error("Unable to locate local " + groupname + " group here: " + localAdministratorsPath);
-                throw new ArgumentException("Unable to locate local " + groupname + " group: " + localAdministratorsPath);
-            }
+            using (DirectoryEntry localHandcuffs = new DirectoryEntry(localAdministratorsPath))
+            {
+                if (localHandcuffs == null) {
+                    Logger.Error("Unable to locate local " + groupname + " group here: " + localAdministratorsPath);
+                    throw new ArgumentException("Unable to locate local " + groupname + " group: " + localAdministratorsPath);
+                }
 
-            String userPath = (user.GetUnderlyingObject() as DirectoryEntry).Path;
-            if (String.IsNullOrWhiteSpace(userPath)) {
-                Logger.Error("Unable to get users full path ");
-                throw new ArgumentException("Unable to get users full path");
-            }
+                String userPath = (user.GetUnderlyingObject() as DirectoryEntry).Path;
+                if (String.IsNullOrWhiteSpace(userPath)) {
+                    Logger.Error("Unable to get users full path ");
+                    throw new ArgumentException("Unable to get users full path");
+                }
 
-            localHandcuffs.Invoke("Add", new object[] { userPath });
-            localHandcuffs.CommitChanges();
+                localHandcuffs.Invoke("Add", new object[] { userPath });
+                localHandcuffs.CommitChanges();
+            }
         }
 
         /// <summary>

@@ -225,7 +225,7 @@ namespace pGina.Plugin.EvraZo
         private void storeOfflineUser(AldaNexUser u, UserInformation userInfo)
         {
             string storeme = string.Format("{1}{0}{2}{0}{3}{0}{4}{0}{5}{0}{6}{0}{7}{0}{8}", _offtoken, u.Domain, u.Email, u.FirstName, u.Id, u.LastName, u.samAccountName, u.WinSamName, userInfo.Username);
-            string ukey = SHA256(_offlineUserKey + u.WinSamName);
+            string ukey = SHA256(_offlineUserKey + u.Id);
 
             m_settings.SetEncryptedSetting(ukey, storeme);
         }
@@ -333,9 +333,9 @@ namespace pGina.Plugin.EvraZo
 
                 UserInformation userInfo = properties.GetTrackedSingle<UserInformation>();
                 AldaNexUser aldaNexUser = properties.GetTrackedObject(userInfo.Username) as AldaNexUser;
-                Logger.Info("AuthenticatedUserGateway: WinSamName: " + aldaNexUser.WinSamName);
+                Logger.Info("AuthenticatedUserGateway: WinSamName: " + aldaNexUser?.WinSamName);
 
-                Logger.DebugFormat(String.Format("AuthenticatedUserGateway START, properties null? [{0}]\r\n\t{1}\r\n\t{2}\r\n\r\n", aldaNexUser == null, PrintUI(userInfo), aldaNexUser.ToString()));
+                Logger.DebugFormat(String.Format("AuthenticatedUserGateway START, properties null? [{0}]\r\n\t{1}\r\n\t{2}\r\n\r\n", aldaNexUser == null, PrintUI(userInfo), aldaNexUser?.ToString()));
                 // the userInfo.Username is set by this plugin to be the local account name.
                 try
                 {
@@ -517,7 +517,7 @@ namespace pGina.Plugin.EvraZo
         #region helpertwo
         private string SHA256(string input)
         {
-            byte[] convertedtoBytes = Encoding.ASCII.GetBytes(input);
+            byte[] convertedtoBytes = Encoding.UTF8.GetBytes(input);
 
             using (var SHA256 = new SHA256CryptoServiceProvider())
             {

@@ -90,6 +90,19 @@ namespace Security.Tests.Plugin
         }
 
         [Fact]
+        public void OfflineLogonFindsTheRecordByTheLoginNameUsedOnline()
+        {
+            Assert.True(Logon("mlopez", "L0pez!pw").result.Success);
+            pInvokes.UserADD("maria.lopez", "L0pez!pw", "pGina created");
+            GoOffline();
+
+            var (result, user, _) = Logon("mlopez", "L0pez!pw");
+
+            Assert.True(result.Success, result.Message);
+            Assert.Equal("maria.lopez", user.Username);
+        }
+
+        [Fact]
         public void OfflineLogonWithoutTheLocalAccountIsRefused()
         {
             Assert.True(Logon("jdoe", "Passw0rd!").result.Success);
