@@ -78,28 +78,16 @@ namespace Security.Tests.Plugin
         [Fact]
         public void OfflineLogonUsesTheStoredRecordAndTheLocalAccount()
         {
-            Assert.True(Logon("jdoe", "Passw0rd!").result.Success);
-            pInvokes.UserADD("jdoe", "Passw0rd!", "pGina created");
-            GoOffline();
-
-            var (result, user, properties) = Logon("jdoe", "Passw0rd!");
-
-            Assert.True(result.Success, result.Message);
-            Assert.Equal("jdoe", user.Username);
-            Assert.Equal("jdoe", ((AldaNexUser)properties.GetTrackedObject("jdoe")).WinSamName);
-        }
-
-        [Fact]
-        public void OfflineLogonFindsTheRecordByTheLoginNameUsedOnline()
-        {
+            // The login name used online differs from the directory account name.
             Assert.True(Logon("mlopez", "L0pez!pw").result.Success);
             pInvokes.UserADD("maria.lopez", "L0pez!pw", "pGina created");
             GoOffline();
 
-            var (result, user, _) = Logon("mlopez", "L0pez!pw");
+            var (result, user, properties) = Logon("mlopez", "L0pez!pw");
 
             Assert.True(result.Success, result.Message);
             Assert.Equal("maria.lopez", user.Username);
+            Assert.Equal("maria.lopez", ((AldaNexUser)properties.GetTrackedObject("maria.lopez")).WinSamName);
         }
 
         [Fact]
