@@ -44,8 +44,9 @@ namespace AlveTro
                     Application.Run(new SysTrayApp());
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                Logger.Error(e.ToString());
             }
             finally
             {

@@ -144,6 +144,10 @@ namespace AlveTro
         private void initializeLogFile()
         {
             Logger.SetLogger(Properties.Labels.TrayAppLogFileName);
+            if (_detailedLogging)
+            {
+                Logger.SetLoggingLevel(Logger.LogLevel.DEBUG);
+            }
             var version = Assembly.GetExecutingAssembly().GetName().ToString();
             Logger.InfoFormat("{0}: {1}", Properties.Labels.AldaNexProductName, version);
         }
@@ -226,7 +230,7 @@ namespace AlveTro
             try
             {
                 // The flag stops a second popup from opening while one is showing.
-                // RootWindow_Deactivated clears it.
+                // RootWindow_Deactivated clears it, as does a popup that fails to show.
                 if (!_windowActivated)
                 {
                     // The flag is set before showing because ShowDialog blocks. A tray click
@@ -276,6 +280,7 @@ namespace AlveTro
             }
             catch (Exception ex)
             {
+                _windowActivated = false;
                 Logger.Error(ex.ToString());
             }
         }
