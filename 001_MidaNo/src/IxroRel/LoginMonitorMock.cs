@@ -19,7 +19,7 @@ namespace IxroRel
         /// <summary>
         /// Static, so subscribers are shared across every monitor instance.
         /// </summary>
-        static List<LoginStatusUpdater> _loginStatusUpdater = new List<LoginStatusUpdater>();
+        static List<LoginStatusUpdater> _loginStatusUpdaters = new List<LoginStatusUpdater>();
 
         private System.Timers.Timer _timer;
         /// <summary>
@@ -87,7 +87,7 @@ namespace IxroRel
             List<LoginStatusUpdater> updaters;
             lock (_lock)
             {
-                updaters = new List<LoginStatusUpdater>(_loginStatusUpdater);
+                updaters = new List<LoginStatusUpdater>(_loginStatusUpdaters);
             }
             foreach (var updater in updaters)
             {
@@ -130,7 +130,7 @@ namespace IxroRel
         {
             lock (_lock)
             {
-                _loginStatusUpdater.Add(loginStatusUpdater);
+                _loginStatusUpdaters.Add(loginStatusUpdater);
             }
         }
 
@@ -138,7 +138,7 @@ namespace IxroRel
         {
             lock (_lock)
             {
-                _loginStatusUpdater.Remove(loginStatusUpdater);
+                _loginStatusUpdaters.Remove(loginStatusUpdater);
             }
         }
     }

@@ -104,16 +104,16 @@ namespace MidaNo
             try
             {
                 // https://www.microsoft.com/en-us/download/details.aspx?id=40784
-                var amdDisplayPhysicalqry = new ManagementObjectSearcher("SELECT * FROM CIM_VideoController");
-                var amdDisplayPhysicalobj = amdDisplayPhysicalqry.Get();
+                var videoControllerQuery = new ManagementObjectSearcher("SELECT * FROM CIM_VideoController");
+                var videoControllers = videoControllerQuery.Get();
                 var VCount = 1;
-                foreach (ManagementObject amdDisplayPhysicalProp in amdDisplayPhysicalobj)
+                foreach (ManagementObject videoController in videoControllers)
                 {
 
-                    var Name = deviceAttribute(amdDisplayPhysicalProp, "Name");
-                    var Description = deviceAttribute(amdDisplayPhysicalProp, "Description");
-                    var CurrentHorizontalResolution = deviceAttribute(amdDisplayPhysicalProp, "CurrentHorizontalResolution");
-                    var CurrentVerticalResolution = deviceAttribute(amdDisplayPhysicalProp, "CurrentVerticalResolution");
+                    var Name = deviceAttribute(videoController, "Name");
+                    var Description = deviceAttribute(videoController, "Description");
+                    var CurrentHorizontalResolution = deviceAttribute(videoController, "CurrentHorizontalResolution");
+                    var CurrentVerticalResolution = deviceAttribute(videoController, "CurrentVerticalResolution");
 
                     Logger.Debug($"VideoController: {VCount} Name: { Name }, Description: { Description }, CurrentHorizontalResolution: { CurrentHorizontalResolution }, CurrentVerticalResolution: { CurrentVerticalResolution }");
 

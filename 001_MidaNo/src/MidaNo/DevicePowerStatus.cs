@@ -14,9 +14,7 @@ namespace MidaNo
         {
             try
             {
-                var powerStatus = SystemInformation.PowerStatus.PowerLineStatus;
-                var online = powerStatus == PowerLineStatus.Online;
-                return online;
+                return SystemInformation.PowerStatus.PowerLineStatus == PowerLineStatus.Online;
             }
             catch (Exception ex)
             {
@@ -36,11 +34,9 @@ namespace MidaNo
                 bool enoughBatteryPower = false;
                 try
                 {
-                    var powerStatus = SystemInformation.PowerStatus;
-                    // This is the charge status flags, not a bool, despite the name.
-                    var isCharging = SystemInformation.PowerStatus.BatteryChargeStatus.ToString();
+                    var chargeStatus = SystemInformation.PowerStatus.BatteryChargeStatus.ToString();
 
-                    Logger.Info("Battery status: " + isCharging);
+                    Logger.Info("Battery status: " + chargeStatus);
 
                     // We can't check online/offline status on if the device is plugged in or not
                     // because there are pC's that are "connected" to an external power source through

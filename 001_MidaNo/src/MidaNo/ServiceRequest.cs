@@ -62,9 +62,9 @@ namespace MidaNo
 
                 return result;
             }
-            catch (WebException webExceptioin)
+            catch (WebException webException)
             {
-                Logger.Error(webExceptioin.ToString());
+                Logger.Error(webException.ToString());
                 throw;
             }
         }
