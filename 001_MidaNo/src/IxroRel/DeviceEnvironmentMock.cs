@@ -49,8 +49,7 @@ namespace IxroRel
         /// </summary>
         public bool WindowsMinimumVersion()
         {
-            bool flag = true;
-            return flag;
+            return true;
         }
 
         public bool IsNetworkAvailable()

@@ -53,7 +53,7 @@ namespace IxroRel
         public bool IsValid()
         {
             // Any non-empty token counts as valid; its content is never checked.
-            return string.IsNullOrEmpty(_bearerToken) ? false : true;
+            return !string.IsNullOrEmpty(_bearerToken);
         }
     }
 }

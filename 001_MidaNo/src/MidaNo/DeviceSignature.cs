@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using static System.Net.WebRequestMethods;
 
 namespace MidaNo
 {
@@ -12,7 +11,7 @@ namespace MidaNo
             {
                 device = deviceInfo,
                 token = token
-            }).ToString();
+            });
         }
     }
 
@@ -25,7 +24,7 @@ namespace MidaNo
             {
                 device = deviceInfo,
                 jwt = token
-            }).ToString();
+            });
         }
     }
 
@@ -37,7 +36,7 @@ namespace MidaNo
             {
                 identifier = deviceInfo.identifier,
                 jwt = token
-            }).ToString();
+            });
         }
     }
 

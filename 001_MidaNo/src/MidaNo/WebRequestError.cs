@@ -38,7 +38,7 @@ namespace MidaNo
                     Message = ex.Message,
                     Error = true
                 }
-            }).ToString();
+            });
         }
     }
 }
