@@ -16,7 +16,7 @@ namespace MidaNo
         /// </summary>
         public static void CreateZipFile(string zippedFilename)
         {
-            string logPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "AldaNex");
+            string logPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), AldaNexFolder.Data);
 
             using (ZipFile zip = new ZipFile())
             {
