@@ -50,13 +50,13 @@ namespace pGina.Plugin.EvraZo
                     // same key and overwrite the value.
                     key.CreateSubKey(@"AldaNex")?.Dispose();
 
-                    using (RegistryKey naldanexkey = key.OpenSubKey(@"AldaNex", RegistryKeyPermissionCheck.ReadWriteSubTree))
+                    using (RegistryKey aldaNexKey = key.OpenSubKey(@"AldaNex", RegistryKeyPermissionCheck.ReadWriteSubTree))
                     {
                         // Secure the bearer token
                         String securedBearerToken = ProtectedString.Protect(_bearerToken, null, System.Security.Cryptography.DataProtectionScope.CurrentUser);
 
                         // Store the bearer token
-                        naldanexkey.SetValue(@"Bearer", securedBearerToken);
+                        aldaNexKey.SetValue(@"Bearer", securedBearerToken);
                     }
                 }
             }

@@ -74,12 +74,8 @@ namespace pGina.Plugin.EvraZo
             {
                 foreach (Principal result in searcher.FindAll())
                 {
-                    if (result is UserPrincipal)
-                    {
-                        UserPrincipal up = result as UserPrincipal;
-                        if (up != null && up.Name.Equals(username, StringComparison.CurrentCultureIgnoreCase))
-                            return up;
-                    }
+                    if (result is UserPrincipal up && up.Name.Equals(username, StringComparison.CurrentCultureIgnoreCase))
+                        return up;
                 }
             }
 
@@ -116,12 +112,12 @@ namespace pGina.Plugin.EvraZo
             String strUsers = sidUsers.Translate(typeof(NTAccount)).Value;
             String localGroup = strUsers.Contains("\\") ? strUsers.Substring(strUsers.IndexOf("\\") + 1) : strUsers;
 
-            String localAdministratorsPath = "WinNT://" + Environment.MachineName + "/" + localGroup + ",group";
-            using (DirectoryEntry localHandcuffs = new DirectoryEntry(localAdministratorsPath))
+            String localGroupPath = "WinNT://" + Environment.MachineName + "/" + localGroup + ",group";
+            using (DirectoryEntry localGroupEntry = new DirectoryEntry(localGroupPath))
             {
-                if (localHandcuffs == null) {
-                    Logger.Error("Unable to locate local users group here: " + localAdministratorsPath);
-                    throw new ArgumentException("Unable to locate local users group: " + localAdministratorsPath);
+                if (localGroupEntry == null) {
+                    Logger.Error("Unable to locate local users group here: " + localGroupPath);
+                    throw new ArgumentException("Unable to locate local users group: " + localGroupPath);
                 }
 
                 String userPath = (user.GetUnderlyingObject() as DirectoryEntry).Path;
@@ -132,8 +128,8 @@ namespace pGina.Plugin.EvraZo
 
                 // Adding through the WinNT provider's Add method takes the user's ADsPath. Adding a
                 // user who is already a member throws a COM exception here.
-                localHandcuffs.Invoke("Add", new object[] { userPath });
-                localHandcuffs.CommitChanges();
+                localGroupEntry.Invoke("Add", new object[] { userPath });
+                localGroupEntry.CommitChanges();
             }
         }
 
@@ -143,12 +139,12 @@ namespace pGina.Plugin.EvraZo
         /// </summary>
         public static void addUserToLocalUsersGroup(UserPrincipal user, String groupname)
         {
-            String localAdministratorsPath = "WinNT://" + Environment.MachineName + "/" + groupname + ",group";
-            using (DirectoryEntry localHandcuffs = new DirectoryEntry(localAdministratorsPath))
+            String localGroupPath = "WinNT://" + Environment.MachineName + "/" + groupname + ",group";
+            using (DirectoryEntry localGroupEntry = new DirectoryEntry(localGroupPath))
             {
-                if (localHandcuffs == null) {
-                    Logger.Error("Unable to locate local " + groupname + " group here: " + localAdministratorsPath);
-                    throw new ArgumentException("Unable to locate local " + groupname + " group: " + localAdministratorsPath);
+                if (localGroupEntry == null) {
+                    Logger.Error("Unable to locate local " + groupname + " group here: " + localGroupPath);
+                    throw new ArgumentException("Unable to locate local " + groupname + " group: " + localGroupPath);
                 }
 
                 String userPath = (user.GetUnderlyingObject() as DirectoryEntry).Path;
@@ -157,8 +153,8 @@ namespace pGina.Plugin.EvraZo
                     throw new ArgumentException("Unable to get users full path");
                 }
 
-                localHandcuffs.Invoke("Add", new object[] { userPath });
-                localHandcuffs.CommitChanges();
+                localGroupEntry.Invoke("Add", new object[] { userPath });
+                localGroupEntry.CommitChanges();
             }
         }
 

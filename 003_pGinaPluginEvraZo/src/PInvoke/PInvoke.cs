@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using Microsoft.Win32.SafeHandles;
-using pGina.Shared.Types;
 
 namespace pGina.Plugin.EvraZo.PInvoke
 {
