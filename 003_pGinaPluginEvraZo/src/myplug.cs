@@ -99,13 +99,13 @@ namespace pGina.Plugin.EvraZo
         public int CheckUser(string userName, string emailName)
         {
             int returnvalue = 0;
-            ManagementObjectSearcher Searcher = new ManagementObjectSearcher(new SelectQuery("Win32_UserAccount"));
+            ManagementObjectSearcher searcher = new ManagementObjectSearcher(new SelectQuery("Win32_UserAccount"));
            
-            foreach (ManagementObject wmi_HD in Searcher.Get())
+            foreach (ManagementObject userAccount in searcher.Get())
             {
-                Logger.InfoFormat("USERS: Username : {0}", wmi_HD["Name"]);
-                string username = (string)wmi_HD["Name"];
-                string description = (string)wmi_HD["Description"];
+                Logger.InfoFormat("USERS: Username : {0}", userAccount["Name"]);
+                string username = (string)userAccount["Name"];
+                string description = (string)userAccount["Description"];
 
                 // do not suggest change pw on pgina created accounts! That is for normal accounts!
                 if ((string.IsNullOrEmpty(description)) || (!description.Equals("pGina created")))
@@ -179,7 +179,7 @@ namespace pGina.Plugin.EvraZo
                     if (!UserDomainMatchJoinedDomain(userInfo))
                         userInfo.Domain = Environment.MachineName;
 
-                    Logger.DebugFormat(String.Format("Authentication complete\r\n[{0}]\r\n[{1}]\r\n", PrintUI(userInfo), response.ToString()));
+                    Logger.Debug(String.Format("Authentication complete\r\n[{0}]\r\n[{1}]\r\n", PrintUI(userInfo), response.ToString()));
                     return bresp;
                 }
             }
@@ -257,11 +257,11 @@ namespace pGina.Plugin.EvraZo
             }
         }
 
-        private BooleanResult processOnlineAuthentication(SessionProperties properties, UserInformation userInfo, ref AldaNexUser storeme)
+        private BooleanResult processOnlineAuthentication(SessionProperties properties, UserInformation userInfo, ref AldaNexUser aldaNexUser)
         {
             // 1256 is when login honks back that the user is already logged in somewhere
             // we let authNuserGateway complete the process
-            if (storeme.Valid || (storeme.invalidCode == 1256))
+            if (aldaNexUser.Valid || (aldaNexUser.invalidCode == 1256))
             {
                 if (!SingleUserOK(properties))
                 {
@@ -273,14 +273,14 @@ namespace pGina.Plugin.EvraZo
                 }
 
                 Logger.InfoFormat("Successfully authenticated user: {0}", userInfo.Fullname);
-                properties.AddTracked<AldaNexUser>(userInfo.Username, storeme);
+                properties.AddTracked<AldaNexUser>(userInfo.Username, aldaNexUser);
                 properties.CREDUI = false;
-                storeOfflineUser(storeme, userInfo);
+                storeOfflineUser(aldaNexUser, userInfo);
                 return new BooleanResult() { Success = true };
             }
             else
             {
-                if (storeme.invalidCode == -2) // code from rest call indicating net disable
+                if (aldaNexUser.invalidCode == -2) // code from rest call indicating net disable
                 {
                     return new BooleanResult()
                     {
@@ -293,7 +293,7 @@ namespace pGina.Plugin.EvraZo
                     return new BooleanResult()
                     {
                         Success = false,
-                        Message = string.Format(Properties.Messages.AccessDeniedErrorMessage, storeme.invalidReason, storeme.invalidCode)
+                        Message = string.Format(Properties.Messages.AccessDeniedErrorMessage, aldaNexUser.invalidReason, aldaNexUser.invalidCode)
                     };
                 }
                     
@@ -335,7 +335,7 @@ namespace pGina.Plugin.EvraZo
                 AldaNexUser aldaNexUser = properties.GetTrackedObject(userInfo.Username) as AldaNexUser;
                 Logger.Info("AuthenticatedUserGateway: WinSamName: " + aldaNexUser?.WinSamName);
 
-                Logger.DebugFormat(String.Format("AuthenticatedUserGateway START, properties null? [{0}]\r\n\t{1}\r\n\t{2}\r\n\r\n", aldaNexUser == null, PrintUI(userInfo), aldaNexUser?.ToString()));
+                Logger.Debug(String.Format("AuthenticatedUserGateway START, properties null? [{0}]\r\n\t{1}\r\n\t{2}\r\n\r\n", aldaNexUser == null, PrintUI(userInfo), aldaNexUser?.ToString()));
                 // the userInfo.Username is set by this plugin to be the local account name.
                 try
                 {
@@ -519,9 +519,9 @@ namespace pGina.Plugin.EvraZo
         {
             byte[] convertedtoBytes = Encoding.UTF8.GetBytes(input);
 
-            using (var SHA256 = new SHA256CryptoServiceProvider())
+            using (var sha256 = new SHA256CryptoServiceProvider())
             {
-                byte[] hash = SHA256.ComputeHash(convertedtoBytes);
+                byte[] hash = sha256.ComputeHash(convertedtoBytes);
                 string stringhash = "";
                 foreach (var b in hash)
                 {
@@ -590,7 +590,7 @@ namespace pGina.Plugin.EvraZo
 
             char[] stripfromstartandend = { '.', '-' };
 
-            char endsWith = '.';
+            char period = '.';
             StringBuilder result = new StringBuilder(name);
 
             //  Change prohibited characters to period.
@@ -599,7 +599,7 @@ namespace pGina.Plugin.EvraZo
             for (int i = 0; i < result.Length; i++)
             {
                 if (prohibited.Contains(result[i]))
-                    result[i] = endsWith;
+                    result[i] = period;
             }
 
             // Remove any period or dash characters from start
@@ -607,11 +607,11 @@ namespace pGina.Plugin.EvraZo
             var r = result.ToString().TrimStart(stripfromstartandend);
 
             //  Clip to 20 characters.
-            int clipBegin = Math.Min(r.Length, 20);
+            int clipLength = Math.Min(r.Length, 20);
 
             // Remove any period or dash characters from end
             //  of the name.
-            return r.Substring(0, clipBegin).TrimEnd(stripfromstartandend);
+            return r.Substring(0, clipLength).TrimEnd(stripfromstartandend);
         }
 
         public static string PasswordSansOTP(string password, int otpLength)
