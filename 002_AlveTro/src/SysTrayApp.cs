@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using System.Windows.Input;
 using MidaNo;
 using MidaNo.Device.Package;
-using static MidaNo.LoginStatusMessage;
 using MidaNo.Settings;
 using Windows.Data.Xml.Dom;
 using Windows.UI.Notifications;
@@ -72,7 +71,7 @@ namespace AlveTro
             _notifyMonitor = new NotifyMonitor(loginMonitor, _packageManager);
             _notifyMonitor.StartPasswordExpirationTimer();
 
-            var productFlavor = ((IProductSignature)new ProductSignature()).ProductFlavor;
+            var productFlavor = new ProductSignature().ProductFlavor;
             Logger.Info($"Program start: productFlavor: {productFlavor}");
             // Any flavor other than "full", when not logged in, opens the window at startup.
             // CheckStatus and RestartUpdateTimer run only in the other branch. activateWindow ends

@@ -17,7 +17,7 @@ namespace AlveTro
         private HostDomainUrl _hostDomainUrl = new HostDomainUrl();
         private HostDomain _hostDomain = new HostDomain();
         private readonly LoginModel _loginModel;
-        private readonly IPackageManager _packagaManager;
+        private readonly IPackageManager _packageManager;
         private Grid _currentGridPage;
         /// <summary>
         /// Defines DetectMutation: it observes the 'aldanex_login' element and passes its
@@ -41,7 +41,7 @@ namespace AlveTro
         {
             try
             {
-                _packagaManager = packageManager;
+                _packageManager = packageManager;
                 _loginModel = new LoginModel(packageManager);
                 _loginModel.RegisterForUpdates();
 
@@ -73,8 +73,8 @@ namespace AlveTro
             {
                 Logger.Info("Update requested from WebControl.");
                 // Clears any "UPDATE" group toasts before the update starts.
-                DesktopNotificationManagerCompat.History.RemoveGroup("UPDATE");
-                _packagaManager.Update();
+                DesktopNotificationManagerCompat.History.RemoveGroup(Toaster.UpdateAvailableGroup);
+                _packageManager.Update();
             }
             catch(Exception e2)
             {
@@ -233,7 +233,7 @@ namespace AlveTro
                     this.setInitialPage();
                     if (_loginManager.IsLoggedIn())
                     {
-                        _packagaManager.GetUpdatedPackageInformation();
+                        _packageManager.GetUpdatedPackageInformation();
                     }
                 }
                 else
