@@ -43,8 +43,8 @@ namespace AlveTro
                     {
                         new ToastButton("Change", new QueryString
                         {
-                            { "action", "changepassword" },
-                            { "url", changePasswordUrl }
+                            { ActivatorConstants.ActionKey, ActivatorConstants.ChangePasswordAction },
+                            { ActivatorConstants.ChangePasswordUrlKey, changePasswordUrl }
                         }.ToString())
                         {
                             // Foreground activation brings the app forward with these query-string
@@ -54,7 +54,7 @@ namespace AlveTro
                         },
                         new ToastButton("Later", new QueryString
                         {
-                            { "action", "dismiss" },
+                            { ActivatorConstants.ActionKey, ActivatorConstants.DismissAction },
                         }.ToString())
                         {
                             ActivationType = ToastActivationType.Foreground
@@ -82,9 +82,9 @@ namespace AlveTro
                     {
                         new ToastButton("Update", new QueryString
                         {
-                            { "action", "update" },
-                            { "msi", msi },
-                            { "hash", hash }
+                            { ActivatorConstants.ActionKey, ActivatorConstants.UpdateAction },
+                            { ActivatorConstants.UpdateMSILocationKey, msi },
+                            { ActivatorConstants.UpdateHashKey, hash }
                         }.ToString())
                         {
                             // The msi and hash values travel inside the button's arguments, so the
@@ -93,7 +93,7 @@ namespace AlveTro
                         },
                         new ToastButton("Later", new QueryString
                         {
-                            { "action", "dismiss" },
+                            { ActivatorConstants.ActionKey, ActivatorConstants.DismissAction },
                         }.ToString())
                         {
                             ActivationType = ToastActivationType.Foreground
@@ -146,7 +146,7 @@ namespace AlveTro
             {
                 Launch = new QueryString
                 {
-                    { "action", null },
+                    { ActivatorConstants.ActionKey, null },
                     { "nothing", null }
                 }.ToString(),
                 Visual = CreateToastVisual(title, message),
