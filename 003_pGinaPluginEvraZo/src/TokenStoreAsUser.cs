@@ -48,9 +48,7 @@ namespace pGina.Plugin.EvraZo
                 {
                     // CreateSubKey opens the key if it already exists, so repeated calls reuse the
                     // same key and overwrite the value.
-                    key.CreateSubKey(@"AldaNex")?.Dispose();
-
-                    using (RegistryKey aldaNexKey = key.OpenSubKey(@"AldaNex", RegistryKeyPermissionCheck.ReadWriteSubTree))
+                    using (RegistryKey aldaNexKey = key.CreateSubKey(@"AldaNex"))
                     {
                         // Secure the bearer token
                         String securedBearerToken = ProtectedString.Protect(_bearerToken, null, System.Security.Cryptography.DataProtectionScope.CurrentUser);
